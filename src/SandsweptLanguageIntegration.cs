@@ -125,7 +125,7 @@ internal sealed class SandsweptDynamicText
         if (assembly == null) return;
         var count = 0;
         // Fields are read once per token on each pass. Later rows for the same token reuse the
-        // specs from its first row, even if their fourth cell differs.
+        // values read for its first row, even if their fourth cell differs.
         var values = new Dictionary<string, string[]>();
         foreach (var line in File.ReadLines(path, System.Text.Encoding.UTF8))
         {
@@ -136,18 +136,18 @@ internal sealed class SandsweptDynamicText
             string token = cells[0];
             try
             {
-                string[] specs;
-                if (!values.TryGetValue(token, out specs))
+                string[] fieldValues;
+                if (!values.TryGetValue(token, out fieldValues))
                 {
-                    specs = cells[3].Split(';').Select(spec => ReadField(assembly, spec)).ToArray();
-                    values.Add(token, specs);
+                    fieldValues = cells[3].Split(';').Select(spec => ReadField(assembly, spec)).ToArray();
+                    values.Add(token, fieldValues);
                 }
                 // A NaN or infinite value becomes null, and the token is left untouched.
-                if (specs.Any(value => value == null)) continue;
+                if (fieldValues.Any(value => value == null)) continue;
                 string language = cells[1];
                 if (language != "th" && language != "hi" && language != "ar") continue;
                 string template = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(cells[2]));
-                object[] arguments = specs.Select(delegate(string s) { return language == "ar" ? ArabicDigits(s) : s; }).ToArray();
+                object[] arguments = fieldValues.Select(delegate(string s) { return language == "ar" ? ArabicDigits(s) : s; }).ToArray();
                 string replacement = string.Format(CultureInfo.InvariantCulture, template, arguments);
                 string appliedKey = language + ":" + token;
                 string previous;
@@ -165,10 +165,10 @@ internal sealed class SandsweptDynamicText
         if (count > 0)
         {
             info("Descrições do Sandswept integradas com valores do jogo: " + count + ".");
-            string[] galvanicSpecs;
-            // values also keeps spec arrays that contain nulls, so the first entry is checked.
-            if (values.TryGetValue("EQUIPMENT_SANDSWEPT_GALVANIC_CELL_SHIELD_DESCRIPTION", out galvanicSpecs) && galvanicSpecs.Length > 0 && galvanicSpecs[0] != null)
-                info("Galvanic Cell Shield: " + galvanicSpecs[0] + "%.");
+            string[] galvanicValues;
+            // values also keeps arrays that contain nulls, so the first entry is checked.
+            if (values.TryGetValue("EQUIPMENT_SANDSWEPT_GALVANIC_CELL_SHIELD_DESCRIPTION", out galvanicValues) && galvanicValues.Length > 0 && galvanicValues[0] != null)
+                info("Galvanic Cell Shield: " + galvanicValues[0] + "%.");
         }
     }
 
