@@ -201,10 +201,10 @@ internal sealed class SandsweptDynamicText
                 // {1} the stack gain.
                 if (cells.Length != 3 || (cells[1] != "th" && cells[1] != "hi" && cells[1] != "ar")) continue;
                 string template = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(cells[2]));
-                object[] specs = cells[1] == "ar" ? new object[] { ArabicDigits(baseGain), ArabicDigits(stackGain) } : new object[] { baseGain, stackGain };
+                object[] arguments = cells[1] == "ar" ? new object[] { ArabicDigits(baseGain), ArabicDigits(stackGain) } : new object[] { baseGain, stackGain };
                 // The key name is inserted after formatting, so braces in it cannot break
                 // string.Format.
-                string text = string.Format(CultureInfo.InvariantCulture, template, specs).Replace("%FEATHERKEY%", keyName);
+                string text = string.Format(CultureInfo.InvariantCulture, template, arguments).Replace("%FEATHERKEY%", keyName);
                 string appliedKey = cells[1] + ":" + cells[0];
                 string previous;
                 if (applied.TryGetValue(appliedKey, out previous) && previous == text) continue;
