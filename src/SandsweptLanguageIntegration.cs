@@ -174,8 +174,8 @@ internal sealed class SandsweptDynamicText
 
     internal void ApplyFeather()
     {
-        string rule = Path.Combine(Path.GetDirectoryName(path), "sandswept-feather.tsv");
-        if (!File.Exists(rule)) return;
+        string featherPath = Path.Combine(Path.GetDirectoryName(path), "sandswept-feather.tsv");
+        if (!File.Exists(featherPath)) return;
         var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, "Sandswept", StringComparison.OrdinalIgnoreCase));
         if (assembly == null) return;
         try
@@ -194,7 +194,7 @@ internal sealed class SandsweptDynamicText
             string baseGain = ReadField(assembly, "Sandswept.Items.Reds.TornFeather|baseMovementSpeedGain|100");
             string stackGain = ReadField(assembly, "Sandswept.Items.Reds.TornFeather|stackMovementSpeedGain|100");
             if (baseGain == null || stackGain == null) return;
-            foreach (var line in File.ReadLines(rule, System.Text.Encoding.UTF8))
+            foreach (var line in File.ReadLines(featherPath, System.Text.Encoding.UTF8))
             {
                 var cells = line.Split('\t');
                 // Rows have three cells: token, language and template. {0} is the base gain and
